@@ -7,6 +7,7 @@ using KNmRdaltBD.ServiceReference;
 
 namespace KNmRdaltWCF
 {
+    // IncludeExceptionDetailInFaults: sin el, Mono no entrega el mensaje de FaultException
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorKNmRdalt : IKNmRdaltWCF
     {
@@ -34,11 +35,6 @@ namespace KNmRdaltWCF
         {
             if (usuario == null)
                 throw new FaultException("Sesion sin ingreso: llame primero ProgramLogin");
-        }
-
-        string Texto(object[] pValores)
-        {
-            return string.Join(",", pValores ?? new object[0]);
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -91,13 +87,13 @@ namespace KNmRdaltWCF
         {
             Validar();
             RecsOut = Params.Length;
-            return ProviderName + ":" + CommandText + "(" + Texto(Params) + ")";
+            return ProviderName + ":" + CommandText + "(" + string.Join(",", Params) + ")";
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Validar();
-            return ProviderName + "(" + Texto(Data) + ")";
+            return ProviderName + "(" + string.Join(",", Data) + ")";
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
@@ -134,7 +130,7 @@ namespace KNmRdaltWCF
         public void AsignaEmpresa(object[] pDataIN)
         {
             Validar();
-            Console.WriteLine("AsignaEmpresa: " + Texto(pDataIN));
+            Console.WriteLine("AsignaEmpresa: " + string.Join(",", pDataIN));
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)

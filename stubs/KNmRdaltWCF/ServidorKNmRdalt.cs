@@ -27,7 +27,7 @@ namespace KNmRdaltWCF
         public static void Main(string[] args)
         {
             ServiceHost host = Abrir(int.Parse(args[0]), args.Skip(1).ToArray());
-            Console.WriteLine("KNmRdaltWCF escuchando en net.tcp://127.0.0.1:" + args[0] + "/IKNmRdaltWCF");
+            Console.WriteLine("KNmRdaltWCF escuchando en " + host.Description.Endpoints[0].Address);
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
 

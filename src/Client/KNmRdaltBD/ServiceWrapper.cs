@@ -11,6 +11,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string valueA, string valueB)
         {
+            // SecurityMode.None: el net.tcp de Mono no cifra (acepta Transport y lo ignora)
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
             Channel = factory.CreateChannel();

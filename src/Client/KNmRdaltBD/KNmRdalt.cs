@@ -64,7 +64,7 @@ namespace KNmRdaltBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException com2)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 varResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -73,7 +73,7 @@ namespace KNmRdaltBD
                 else
                     return varResult;
             }
-            catch (System.TimeoutException et)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 varResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -114,14 +114,14 @@ namespace KNmRdaltBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException com2)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 varResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
                 Params = "";
                 return varResult;
             }
-            catch (System.TimeoutException et)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 varResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
@@ -491,7 +491,7 @@ namespace KNmRdaltBD
                 pDataOUT = pDataOUT2;
                 return varRValue;
             }
-            catch (System.TimeoutException tet)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 object[] pDataIN2 = (object[])pDataIN;

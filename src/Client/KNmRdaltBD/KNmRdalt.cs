@@ -90,8 +90,8 @@ namespace KNmRdaltBD
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
-            if (CommandText == null) { CommandText = ""; };
-            if (Params is DBNull) { Params = ""; };
+            if (CommandText == null) { CommandText = ""; }
+            if (Params is DBNull) { Params = ""; }
             object varResult;
             object[] ArrParams;
             if (Params is object[] && !(Params is DBNull))
@@ -247,9 +247,7 @@ namespace KNmRdaltBD
 
             try
             {
-                {
-                    com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
-                }
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException ex)
             {

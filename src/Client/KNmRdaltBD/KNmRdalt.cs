@@ -274,9 +274,8 @@ namespace KNmRdaltBD
             try
             {
                 g_data_in = p_data_in;
-                object[] parValores = (object[])p_data_in;
                 object[] pArrVal;
-                int varRValue = com.ProgramLogin(parValores, out pArrVal, out p_txtError);
+                int varRValue = com.ProgramLogin((object[])p_data_in, out pArrVal, out p_txtError);
                 p_data_out = pArrVal;
                 return varRValue;
             }
@@ -392,9 +391,8 @@ namespace KNmRdaltBD
         {
             try
             {
-                object[] pArrPrograma2 = (object[])pArrPrograma;
                 object[] pDataOUT2;
-                com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -419,9 +417,7 @@ namespace KNmRdaltBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
-                int varRValue = com.GenerarRMT(pDataIN2);
-                return varRValue;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -445,8 +441,7 @@ namespace KNmRdaltBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN2);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -470,9 +465,8 @@ namespace KNmRdaltBD
         {
             try
             {
-                object[] pDataIN2 = (object[])pDataIN;
                 object[] pDataOUT2;
-                int varRValue = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int varRValue = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return varRValue;
             }
@@ -483,18 +477,16 @@ namespace KNmRdaltBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] pDataIN2 = (object[])pDataIN;
                 object[] pDataOUT2;
-                int varRValue = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int varRValue = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return varRValue;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object[] pDataIN2 = (object[])pDataIN;
                 object[] pDataOUT2;
-                int varRValue = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+                int varRValue = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return varRValue;
             }

@@ -10,7 +10,7 @@ namespace KNmRdaltBD
     [ComVisible(true), Guid("F6E77519-A5DC-46E1-AD5F-BCAC0A3C1C37")]
     public interface IKNmRdalt
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -28,8 +28,8 @@ namespace KNmRdaltBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_StServidor;
+        private string g_StPuerto;
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -42,7 +42,7 @@ namespace KNmRdaltBD
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_StServidor, g_StPuerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -498,11 +498,11 @@ namespace KNmRdaltBD
         #endregion
 
         #region Conexion
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<KNmRdaltBD.ServiceReference.IKNmRdaltWCF>(valueA, valueB).Channel;
+            g_StServidor = pStServidor;
+            g_StPuerto = pStPuerto;
+            com = new KactusDiscovery.ServiceWrapper<KNmRdaltBD.ServiceReference.IKNmRdaltWCF>(pStServidor, pStPuerto).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
